@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Gibbed.MirrorsEdge.ExtractMusic;
 using Microsoft.Win32;
 using Xunit;
 
