@@ -107,17 +107,19 @@ namespace Gibbed.MirrorsEdge.ExtractMusic.Tests
                 int failed = 0, succeeded = 0;
                 foreach (DictionaryEntry package in packages)
                 {
-                    foreach (object sound in (IEnumerable)package.Value)
+                    ICollection sounds = (ICollection)package.Value;
+                    byte[] bytes;
+                    if (data.TryGetValue((string)package.Key, out bytes) == false)
                     {
-                        if (data.ContainsKey((string)package.Key) == false)
-                        {
-                            failed++;
-                            continue;
-                        }
+                        failed += sounds.Count;
+                        continue;
+                    }
+                    foreach (object sound in sounds)
+                    {
                         long offset = Get<long>(sound, "Offset");
                         int size = Get<int>(sound, "Size");
                         byte[] expected = new byte[size];
-                        Array.Copy(data[(string)package.Key], offset, expected, 0, size);
+                        Array.Copy(bytes, offset, expected, 0, size);
                         Assert.Equal(expected, File.ReadAllBytes(Path.Combine(save,
                             Get<string>(sound, "Name").Replace('\\', Path.DirectorySeparatorChar))));
                         succeeded++;
