@@ -123,8 +123,8 @@ namespace Gibbed.MirrorsEdge.ExtractMusic
             public string Save;
 
             /// <summary>
-            /// Used on every path where OnOpen gives up before the worker starts, so that packages
-            /// already opened are released.
+            /// Used on every path where OnOpen gives up before the worker starts, and by the worker
+            /// when it is done, so that packages already opened are released.
             /// </summary>
             public void CloseStreams()
             {
@@ -473,7 +473,7 @@ namespace Gibbed.MirrorsEdge.ExtractMusic
                     string directory = Path.GetDirectoryName(file);
                     Directory.CreateDirectory(directory);
 
-                    Stream output = File.OpenWrite(file);
+                    Stream output = File.Create(file);
 
                     // A seek is needed for every sound because offsets are absolute and the
                     // entries have gaps between them.
@@ -485,13 +485,23 @@ namespace Gibbed.MirrorsEdge.ExtractMusic
                         // Copies in 4096-byte chunks with a smaller last chunk. For example, 75251
                         // bytes is 18 full chunks (73728) plus 1523.
                         int read = (int)Math.Min(remaining, 4096);
-                        info.Streams[name].Read(data, 0, read);
+                        read = info.Streams[name].Read(data, 0, read);
+                        if (read == 0)
+                        {
+                            // The package ends before the sound does.
+                            break;
+                        }
                         output.Write(data, 0, read);
                         remaining -= read;
                     }
 
                     output.Close();
 
+                    if (remaining > 0)
+                    {
+                        failure++;
+                        continue;
+                    }
                     success++;
                 }
 
@@ -499,6 +509,8 @@ namespace Gibbed.MirrorsEdge.ExtractMusic
                 total++;
                 this.SetProgress(total);
             }
+
+            info.CloseStreams();
 
             // The third number is the count of sounds, not of packages.
             this.Log(string.Format("Done, {0} succeeded, {1} failed, {2} total.",
