@@ -25,13 +25,13 @@ namespace Gibbed.MirrorsEdge.ExtractMusic
         }
 
         #region Progress Property
-        private delegate void SetProgressDelegate(long percent);
+        private delegate void SetProgressDelegate(long value);
         /// <summary>
         /// Runs on the UI thread. The value is the number of packages finished, not a percentage.
         /// It has to stay within the bar's Minimum..Maximum, or ProgressBar throws. OnOpen sets
         /// that range to 0..package count.
         /// </summary>
-        private void SetProgress(long percent)
+        private void SetProgress(long value)
         {
             // Called from the worker thread. Invoke blocks the worker until the UI thread has
             // re-entered this method and set the value.
@@ -39,11 +39,11 @@ namespace Gibbed.MirrorsEdge.ExtractMusic
             {
                 SetProgressDelegate d = new SetProgressDelegate(
                     this.SetProgress);
-                this.Invoke(d, new object[] { percent, });
+                this.Invoke(d, new object[] { value, });
             }
             else
             {
-                this.progressBar.Value = (int)percent;
+                this.progressBar.Value = (int)value;
             }
         }
         #endregion
