@@ -533,8 +533,7 @@ namespace Gibbed.MirrorsEdge.ExtractMusic
         {
             // Registry.GetValue returns null when the key or the value is missing. In that case
             // the dialog keeps its default start folder.
-            string path = null;
-            path = (string)Registry.GetValue(
+            string path = (string)Registry.GetValue(
                 @"HKEY_LOCAL_MACHINE\SOFTWARE\EA GAMES\Mirror's Edge",
                 "Install Dir", null);
             if (path != null)
