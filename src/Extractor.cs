@@ -484,7 +484,7 @@ namespace Gibbed.MirrorsEdge.ExtractMusic
                     {
                         // Copies in 4096-byte chunks with a smaller last chunk. For example, 75251
                         // bytes is 18 full chunks (73728) plus 1523.
-                        int read = (int)Math.Min(remaining, 4096);
+                        int read = (int)Math.Min(remaining, data.Length);
                         read = info.Streams[name].Read(data, 0, read);
                         if (read == 0)
                         {
